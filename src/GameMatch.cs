@@ -777,7 +777,7 @@ public class GameMatch : ScreenBehavior
         if (win)
         {
             // Best times are kept only for level decks. Other decks return to the menu on a win.
-            if (gm.deckMode == DeckMode.LEVEL)
+            if (gm.deckMode == DeckMode.STORY)
             {
                 RefreshBestTime(finalTime);
                 RefreshBestTimeLabel();
@@ -834,7 +834,7 @@ public class GameMatch : ScreenBehavior
     protected override void Init()
     {
 
-        if (gm.deckMode == DeckMode.LEVEL)
+        if (gm.deckMode == DeckMode.STORY)
         {
             learnDeck = gm.table.decks[gm.learnDeckIndex];
             deckProgress = gm.GetDeckProgress();
@@ -849,7 +849,7 @@ public class GameMatch : ScreenBehavior
 
         RegisterGameVariables();
 
-        if (gm.deckMode == DeckMode.LEVEL)
+        if (gm.deckMode == DeckMode.STORY)
         {
             freeModeUI.SetActive(false);
         }

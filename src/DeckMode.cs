@@ -1,0 +1,7 @@
+/// <summary>
+/// Nothing sets the deck mode, so STORY is the default.
+/// </summary>
+public enum DeckMode
+{
+    STORY
+}

@@ -1,0 +1,7 @@
+public enum Difficulty
+{
+    EASY,
+    NORMAL,
+    HARD,
+    CHILL
+}

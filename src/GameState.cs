@@ -1,0 +1,7 @@
+public enum GameState
+{
+    PRE,
+    GAME,
+    PAUSE,
+    POST
+}

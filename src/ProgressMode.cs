@@ -1,0 +1,5 @@
+public enum ProgressMode
+{
+    AUTO,
+    MANUAL
+}
