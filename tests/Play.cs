@@ -48,15 +48,21 @@ public class Play
         return this;
     }
 
-    public void WinMatch()
+    /// <summary>
+    /// Taps a symbol of the match game that is still home, then its translation.
+    /// </summary>
+    public void PairOne()
     {
         GameMatch match = Find<GameMatch>();
-        while (!match.postGameButton.gameObject.activeSelf)
-        {
-            GrabTile symbol = match.grabTiles.First(t => t.symbol && t.gameObject.activeSelf && t.landSpot == null);
-            GrabTile translation = match.grabTiles.First(t => !t.symbol && t.gameObject.activeSelf && t.landSpot == null && t.ID == symbol.ID);
-            Run($"tap {Array.IndexOf(match.grabTiles, symbol)}", $"tap {Array.IndexOf(match.grabTiles, translation)}");
-        }
+        GrabTile symbol = match.grabTiles.First(t => t.symbol && t.gameObject.activeSelf && t.landSpot == null);
+        GrabTile translation = match.grabTiles.First(t => !t.symbol && t.gameObject.activeSelf && t.landSpot == null && t.ID == symbol.ID);
+        Run($"tap {Array.IndexOf(match.grabTiles, symbol)}", $"tap {Array.IndexOf(match.grabTiles, translation)}");
+    }
+
+    public void WinMatch()
+    {
+        while (!Find<GameMatch>().postGameButton.gameObject.activeSelf)
+            PairOne();
     }
 
     /// <summary>
