@@ -147,7 +147,6 @@ namespace UnityEngine
         public Vector3 localScale = new(1, 1, 1);
         public Quaternion rotation;
 
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent, bool worldPositionStays)

@@ -37,12 +37,14 @@ public class Play
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
     /// <summary>
-    /// Opens a deck's screen of a table; decks before it count as opened.
+    /// Opens a deck's screen of a table; decks before it count as opened, and the deck's hard match
+    /// round as done when asked.
     /// </summary>
-    public Play OpenDeck(string table, int deck)
+    public Play OpenDeck(string table, int deck, bool matched = false)
     {
         Gm.SetTable(table);
         Gm.learnDeckIndex = deck;
+        if (matched) Gm.GetDeckProgress().hardMatchHighscore = 10;
         Gm.GetDeckProgress();
         Run("click story " + table + " button", "click symbol deck tile" + deck);
         return this;
