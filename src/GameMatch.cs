@@ -776,7 +776,7 @@ public class GameMatch : ScreenBehavior
 
         if (win)
         {
-            // Best times are kept only for level decks. Other decks return to the menu on a win.
+            // Best times are kept only for story decks. Other decks return to the menu on a win.
             if (gm.deckMode == DeckMode.STORY)
             {
                 RefreshBestTime(finalTime);

@@ -55,6 +55,7 @@ public class MatchTests
         while (match.grabTiles.Count(t => t.gameObject.activeSelf) == 10)
             play.PairOne();
         Assert.Equal("  progressDisplay: 3 / 5", play.Show().Split('\n').Single(l => l.Contains("progressDisplay")));
+        Assert.Equal(420, match.doneGauge.sizeDelta.y, 3);
         Assert.Equal(new[] { symbolId, wrongId }.OrderBy(i => i), match.grabTiles.Where(t => t.symbol && t.gameObject.activeSelf).Select(t => t.ID).OrderBy(i => i));
     }
 
@@ -99,7 +100,12 @@ public class MatchTests
         Assert.Contains("  resumeButton\n", play.Show());
         Assert.Contains("  timerDisplay: 00:40.000\n", play.Run("key Return", "show"));
 
-        string show = play.Run("wait 40", "show");
+        TMPro.TMP_Text timer = Play.Find<GameMatch>().timerDisplay;
+        play.Run("wait 25");
+        Assert.Equal(new UnityEngine.Color(1f, 0.5f, 0f), timer.color);
+        play.Run("wait 6");
+        Assert.Equal(UnityEngine.Color.red, timer.color);
+        string show = play.Run("wait 10", "show");
         Assert.Contains("  timerDisplay: 00:00.000\n", show);
         Assert.Contains("  postGameButton: Recommencer\n", show);
         Assert.Equal(40, play.Gm.tableProgress.totalPlayTime, 1);
