@@ -159,13 +159,12 @@ public class Host
         Graphic graphic = gameObject.GetComponentsInChildren<Graphic>().FirstOrDefault();
         if (!graphic) return null;
         Color color = graphic.color;
-        Color Opaque(Color c) => new(c.r, c.g, c.b);
-        ColorSetSO colorSet = Gm.colorSet;
+        GameManager gm = Gm;
         if (!graphic.enabled) return "hidden";
         if (color.a < 1) return "flickering";
-        if (Opaque(color).Equals(colorSet.signature)) return "complete";
-        if (Opaque(color).Equals(colorSet.secondary)) return "selected";
-        if (Opaque(color).Equals(Gm.GRAY) || Opaque(color).Equals(Gm.DARK_GRAY)) return "disabled";
+        if (color.Equals(gm.colorSet.signature)) return "complete";
+        if (color.Equals(gm.colorSet.secondary)) return "selected";
+        if (color.Equals(gm.GRAY) || color.Equals(gm.DARK_GRAY)) return "disabled";
         return null;
     }
 
