@@ -637,7 +637,8 @@ public class GameInput : ScreenBehavior
             case GameState.GAME:
                 UpdateGame();
 
-                if(IsAnswerPosted())
+                // The timer may have ended the game in this frame.
+                if(IsAnswerPosted() && gameState == GameState.GAME)
                 {
                     goodAnswer = CheckAnswer();
 

@@ -310,15 +310,15 @@ public class GameMatch : ScreenBehavior
 
     private void RefreshGameSpecificUI()
     {
-        // Shows all five rows in GAME. StartGame calls NextStep after SetGameState, so the per-row
+        // Shows the step's rows in GAME. StartGame calls NextStep after SetGameState, so the per-row
         // visibility set there takes effect.
         for (int i = 0; i < 5; i++)
         {
-            landSpots[i * 2].gameObject.SetActive(gameState is GameState.GAME);
-            landSpots[i * 2 + 1].gameObject.SetActive(gameState is GameState.GAME);
-            grabTiles[i * 2].gameObject.SetActive(gameState is GameState.GAME);
-            grabTiles[i * 2 + 1].gameObject.SetActive(gameState is GameState.GAME);
-            linkCircles[i].gameObject.SetActive(gameState is GameState.GAME);
+            landSpots[i * 2].gameObject.SetActive(gameState is GameState.GAME && i < nbPair);
+            landSpots[i * 2 + 1].gameObject.SetActive(gameState is GameState.GAME && i < nbPair);
+            grabTiles[i * 2].gameObject.SetActive(gameState is GameState.GAME && i < nbPair);
+            grabTiles[i * 2 + 1].gameObject.SetActive(gameState is GameState.GAME && i < nbPair);
+            linkCircles[i].gameObject.SetActive(gameState is GameState.GAME && i < nbPair);
         }
         leftSeparator.gameObject.SetActive(gameState is GameState.GAME);
         rightSeparator.gameObject.SetActive(gameState is GameState.GAME);
@@ -873,7 +873,8 @@ public class GameMatch : ScreenBehavior
                 break;
             case GameState.GAME:
                 UpdateGame();
-                if (IsAnswerPosted())
+                // The timer may have ended the game in this frame.
+                if (IsAnswerPosted() && gameState is GameState.GAME)
                 {
                     goodAnswer = CheckAnswer();
                     if (goodAnswer)

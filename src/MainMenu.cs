@@ -76,7 +76,7 @@ public class MainMenu : ScreenBehavior
     {
         if (Screen.fullScreen)
         {
-            Screen.SetResolution(windowWidth, windowHeight, FullScreenMode.FullScreenWindow, Screen.currentResolution.refreshRateRatio);
+            Screen.SetResolution(windowWidth, windowHeight, FullScreenMode.Windowed, Screen.currentResolution.refreshRateRatio);
         }
         else
         {

@@ -87,7 +87,7 @@ public class StoryDeck : ScreenBehavior
                 "memorize chill button" => deckProgress.chillInputHighscore != -1 ? GraphState.COMPLETE : deckProgress.hardMatchHighscore != -1 || deckProgress.chillMatchHighscore != -1 ? GraphState.ENABLED : GraphState.DISABLED,
 
                 "learn icon" => deckProgress.hardMatchHighscore != -1 || deckProgress.chillMatchHighscore != -1 ? GraphState.COMPLETE : GraphState.ENABLED,
-                "learn line" => deckProgress.easyMatchHighscore != -1 || deckProgress.normalMatchHighscore != -1 || deckProgress.hardMatchHighscore != -1 ? GraphState.COMPLETE : GraphState.ENABLED,
+                "learn line" => deckProgress.easyMatchHighscore != -1 || deckProgress.normalMatchHighscore != -1 || deckProgress.hardMatchHighscore != -1 || deckProgress.chillMatchHighscore != -1 ? GraphState.COMPLETE : GraphState.ENABLED,
                 "learn easy line" => deckProgress.easyMatchHighscore != -1 ? GraphState.COMPLETE : GraphState.ENABLED,
                 "learn easy button" => deckProgress.easyMatchHighscore != -1 ? GraphState.COMPLETE : GraphState.ENABLED,
                 "learn normal line" => deckProgress.normalMatchHighscore != -1 ? GraphState.COMPLETE : GraphState.ENABLED,

@@ -56,6 +56,8 @@ public class MatchTests
             play.PairOne();
         Assert.Equal("  progressDisplay: 3 / 5", play.Show().Split('\n').Single(l => l.Contains("progressDisplay")));
         Assert.Equal(420, match.doneGauge.sizeDelta.y, 3);
+        // The short last step keeps its unused rows hidden after a pause.
+        play.Run("click pauseButton", "click resumeButton");
         Assert.Equal(new[] { symbolId, wrongId }.OrderBy(i => i), match.grabTiles.Where(t => t.symbol && t.gameObject.activeSelf).Select(t => t.ID).OrderBy(i => i));
     }
 
