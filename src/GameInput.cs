@@ -293,8 +293,7 @@ public class GameInput : ScreenBehavior
                     heartParticles[i].transform.localScale = new Vector3(5f, 6f, 1f);
                     foreach (Transform particle in heartParticles[i].transform) { particle.localScale = new Vector3(0.05f, 0.05f, 0.1f); }
 
-                    UIElement[] UIElements = heartParticles[i].GetComponentsInChildren<UIElement>();
-                    foreach (UIElement UIelement in UIElements) { UIelement.script = this; }
+                    foreach (UIElement uiElement in heartParticles[i].GetComponentsInChildren<UIElement>()) { uiElement.script = this; }
                 }
             }
             // Slots beyond the allowed error count stay hidden.

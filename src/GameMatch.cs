@@ -374,8 +374,8 @@ public class GameMatch : ScreenBehavior
     private void RefreshTimerUI()
     {
         // A timeout can leave the timer slightly negative, so the display clamps at zero.
-        float postiveTimer = Mathf.Max(0, timer);
-        timerDisplay.text = FormatTime(postiveTimer);
+        float positiveTimer = Mathf.Max(0, timer);
+        timerDisplay.text = FormatTime(positiveTimer);
         if (gm.difficulty != Difficulty.CHILL && init)
         {
             // With a 120 s deck, the label turns orange below 60 s and red below 30 s.
@@ -396,9 +396,9 @@ public class GameMatch : ScreenBehavior
             // elapsed time over the same 700 units.
             timerCursor.anchoredPosition = new Vector2(
                 timerCursor.anchoredPosition.x,
-                275 - 700 * (postiveTimer / GetTimeForDeck()));
+                275 - 700 * (positiveTimer / GetTimeForDeck()));
 
-            timerGauge.sizeDelta = new Vector2(25, 700 * ((GetTimeForDeck() - postiveTimer) / GetTimeForDeck()));
+            timerGauge.sizeDelta = new Vector2(25, 700 * ((GetTimeForDeck() - positiveTimer) / GetTimeForDeck()));
         }
     }
 
@@ -659,9 +659,9 @@ public class GameMatch : ScreenBehavior
             // Hearts are lost from the top down. With 3 hearts, the first error hides index 2, and
             // the third hides index 0 and ends the game.
             hearts[rules.errorPerDeck - errorOnDeck].SetActive(false);
-            foreach (ParticleSystem particlySystem in heartParticles[rules.errorPerDeck - errorOnDeck].GetComponentsInChildren<ParticleSystem>())
+            foreach (ParticleSystem particles in heartParticles[rules.errorPerDeck - errorOnDeck].GetComponentsInChildren<ParticleSystem>())
             {
-                particlySystem.Play();
+                particles.Play();
             }
 
             if (errorOnDeck == rules.errorPerDeck)

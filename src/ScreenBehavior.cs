@@ -22,8 +22,8 @@ public class ScreenBehavior : SealedUnityMessages
     {
         gm.lang = french ? Language.FR : Language.EN;
 
-        foreach (UIElement bobert in uIElements)
-            bobert.Refresh();
+        foreach (UIElement element in uIElements)
+            element.Refresh();
     }
     
     public void SetColorMode(bool light)
@@ -78,8 +78,8 @@ public class ScreenBehavior : SealedUnityMessages
         // Inactive objects are included, and only elements whose script is this screen get Init.
         uIElements.AddRange(FindObjectsOfType<UIElement>(true));
 
-        foreach (UIElement bobert in uIElements)
-            if (bobert.script == this) bobert.Init();
+        foreach (UIElement element in uIElements)
+            if (element.script == this) element.Init();
     }
 
     protected virtual void Init() { }

@@ -19,19 +19,19 @@ public class StorySelect : ScreenBehavior
 
         // IDs are "symbol deck tile" followed by the deck index. The prefix is 16 characters, so
         // "symbol deck tile3" gives 3.
-        int bobert = int.Parse(UIElementID[16..]);
+        int deckIndex = int.Parse(UIElementID[16..]);
         TableProgress tableProgress = gm.tableProgress;
 
         // Decks beyond the recorded progress are locked. Deck 0 stays open even with no progress
         // at all.
-        if (tableProgress.decksProgress.Count <= bobert && bobert != 0) 
+        if (tableProgress.decksProgress.Count <= deckIndex && deckIndex != 0) 
             return GraphState.DISABLED;
-        else if (bobert == 0 && tableProgress.decksProgress.Count == 0)
+        else if (deckIndex == 0 && tableProgress.decksProgress.Count == 0)
             return GraphState.ENABLED;
 
-        DeckProgress chabrol = tableProgress.decksProgress[bobert];
+        DeckProgress deckProgress = tableProgress.decksProgress[deckIndex];
 
-        return chabrol.hardInputHighscore != -1 || chabrol.chillInputHighscore != -1 ? GraphState.COMPLETE : GraphState.ENABLED;
+        return deckProgress.hardInputHighscore != -1 || deckProgress.chillInputHighscore != -1 ? GraphState.COMPLETE : GraphState.ENABLED;
     }
 
     protected override void Init()
