@@ -36,9 +36,9 @@ public class GameInput : ScreenBehavior
     public GameObject[] difficultyStars;
     public GameObject normalDifficultyStar;
     public GameObject hardDifficultyStar;
-    public new ParticleSystem easyDifficultyParticles;
-    public new ParticleSystem normalDifficultyParticles;
-    public new ParticleSystem hardDifficultyParticles;
+    public ParticleSystem easyDifficultyParticles;
+    public ParticleSystem normalDifficultyParticles;
+    public ParticleSystem hardDifficultyParticles;
 
     public RectTransform timerCursor;
     public RectTransform todoGauge;
@@ -225,7 +225,7 @@ public class GameInput : ScreenBehavior
     {
         progressDisplay.text = $"{progress} / {learnDeck.count}";
         // Gauge height is the share of the 700-unit track, e.g. 3 of 12 done gives 175.
-        doneGauge.sizeDelta = new Vector2(25, (float)progress / (float)learnDeck.count * 700f);
+        doneGauge.sizeDelta = new Vector2(25, (float)progress / learnDeck.count * 700f);
     }
 
     private void RefreshTimerUI()

@@ -286,7 +286,7 @@ public class GameMatch : ScreenBehavior
         // Lower is better, and the first finish replaces -1. An equal time does not count as
         // beaten, so only strictly faster times are stored.
         float newBestTime = oldBestTime == -1 ? playTime : Mathf.Min(oldBestTime, playTime);
-        bestTimeBeaten = newBestTime == oldBestTime ? false : true;
+        bestTimeBeaten = newBestTime != oldBestTime;
         if (bestTimeBeaten)
         {
             SetNewBestTime(newBestTime);
@@ -368,7 +368,7 @@ public class GameMatch : ScreenBehavior
     {
         progressDisplay.text = progress.ToString() + " / " + learnDeck.count.ToString();
         // The gauge is 700 units tall. For example, 5 of 20 gives 175.
-        doneGauge.sizeDelta = new Vector2(25, ((float)progress / (float)learnDeck.count) * 700);
+        doneGauge.sizeDelta = new Vector2(25, ((float)progress / learnDeck.count) * 700);
     }
 
     private void RefreshTimerUI()
